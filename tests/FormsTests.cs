@@ -88,7 +88,6 @@ public class InstallHelperTests
             {
                 Application.DoEvents();
             }
-            other.Wait();
             Assert.Equal(uiThread, ranOn);
             bool ran = false;
             InstallHelper.SafeBeginInvoke(control, () => ran = true);
