@@ -81,7 +81,7 @@ void Serve(TcpClient client, int spid)
             Tds.Write(tls, spid, ((MemoryStream)reply.BaseStream).ToArray());
         }
     }
-    catch (Exception e) when (e is IOException or EndOfStreamException or ObjectDisposedException)
+    catch (Exception e) when (e is IOException or ObjectDisposedException)
     {
     }
 }
