@@ -34,15 +34,15 @@ namespace SQLExpr.De.BradeFen.SQLExpr2019.Forms
 		{
 			InitializeComponent();
 			CenterToParent();
-			string text = "Installation SQL-Server 2025- Exit Code: " + sqlServerExitCode.ToString();
-			string text2 = "Installation SQL Server Management Studio 21.4.8 - Exit Code: " + ssmsExitCode.ToString();
+			string sqlServerText = "Installation SQL-Server 2025- Exit Code: " + sqlServerExitCode.ToString();
+			string ssmsText = "Installation SQL Server Management Studio 21.4.8 - Exit Code: " + ssmsExitCode.ToString();
 			// When both steps fail, both labels are filled and the SSMS line is pinned at y 65,
 			// one row below the SQL Server line at y 46.
 			if (sqlServerExitCode != 0 && ssmsExitCode != 0)
 			{
 				lcSsmsExitCode.Location = new Point(12, 65);
-				lcSqlServerExitCode.Text = text;
-				lcSsmsExitCode.Text = text2;
+				lcSqlServerExitCode.Text = sqlServerText;
+				lcSsmsExitCode.Text = ssmsText;
 			}
 			else
 			{
@@ -50,11 +50,11 @@ namespace SQLExpr.De.BradeFen.SQLExpr2019.Forms
 				// text set in InitializeComponent.
 				if (sqlServerExitCode != 0)
 				{
-					lcSqlServerExitCode.Text = text;
+					lcSqlServerExitCode.Text = sqlServerText;
 				}
 				if (ssmsExitCode != 0)
 				{
-					lcSsmsExitCode.Text = text2;
+					lcSsmsExitCode.Text = ssmsText;
 				}
 			}
 		}
