@@ -43,7 +43,7 @@ namespace SQLExpr.De.BradeFen.SQLExpr2019.Forms
         public static bool ResourceExists(string resourceName)
         {
             // Names must match exactly, including namespace prefix and case.
-            return Assembly.GetExecutingAssembly().GetManifestResourceNames().Contains(resourceName) ? true : false;
+            return Assembly.GetExecutingAssembly().GetManifestResourceNames().Contains(resourceName);
         }
     }
 }
