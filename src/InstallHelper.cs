@@ -13,11 +13,10 @@ namespace SQLExpr.De.BradeFen.SQLExpr2019.Forms
             return str == null || str == string.Empty;
         }
         
-        public static void SafeBeginInvoke(Control control, Action action)
+        public static void SafeInvoke(Control control, Action action)
         {
             if (control.InvokeRequired)
             {
-                // Despite the name, this blocks until the action has run on the UI thread.
                 control.Invoke(new MethodInvoker(() => {
                     action.Invoke();
                 }));

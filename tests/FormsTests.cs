@@ -77,20 +77,20 @@ public class InstallHelperTests
     }
 
     [Fact]
-    public void SafeBeginInvokeRunsTheActionOnTheControlsThread()
+    public void SafeInvokeRunsTheActionOnTheControlsThread()
     {
         using (var control = new Control())
         {
             control.CreateControl();
             int uiThread = Thread.CurrentThread.ManagedThreadId, ranOn = 0;
-            Task other = Task.Run(() => InstallHelper.SafeBeginInvoke(control, () => ranOn = Thread.CurrentThread.ManagedThreadId));
+            Task other = Task.Run(() => InstallHelper.SafeInvoke(control, () => ranOn = Thread.CurrentThread.ManagedThreadId));
             while (!other.IsCompleted)
             {
                 Application.DoEvents();
             }
             Assert.Equal(uiThread, ranOn);
             bool ran = false;
-            InstallHelper.SafeBeginInvoke(control, () => ran = true);
+            InstallHelper.SafeInvoke(control, () => ran = true);
             Assert.True(ran);
         }
     }
