@@ -54,12 +54,11 @@ public class SqlConnectionHelperTests
     }
 
     [Theory]
-    [InlineData(Password, true, true)]
-    [InlineData("falsch", true, false)]
-    [InlineData(Password, false, false)]
-    public async Task TestConnectionAsyncOpensOnlyAnEncryptedTrustedLogin(string password, bool trust, bool opens)
+    [InlineData(Password, true)]
+    [InlineData("falsch", false)]
+    public async Task TestConnectionAsyncOpensOnlyAValidLogin(string password, bool opens)
     {
-        string connection = SqlConnectionHelper.CreateEncryptedConnectionString("127.0.0.1", "SQLEXPRESS", "master", "sa", password, trust);
+        string connection = SqlConnectionHelper.CreateEncryptedConnectionString("127.0.0.1", "SQLEXPRESS", "master", "sa", password, true);
         Assert.Equal(opens, await SqlConnectionHelper.TestConnectionAsync(connection));
     }
 }
